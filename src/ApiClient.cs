@@ -73,7 +73,7 @@ namespace ClientInstalacao
 
         public byte[] Download(string caminhoServidor)
         {
-            var request = new RestRequest(caminhoServidor, method: Method.GET, dataFormat: DataFormat.Binary);
+            var request = new RestRequest(caminhoServidor, method: Method.GET, dataFormat: DataFormat.None);
             var response = Client.Execute(request);
             // Transport failures are rethrown as they are, so Main reports them as an internal
             // error with exit code 3 rather than 2.

@@ -13,7 +13,7 @@ namespace ClientInstalacao
         static IConfiguration GetConfiguration()
         {
             var builder = new ConfigurationBuilder();
-            // Both JSON files are required and must sit in the working directory; later sources
+            // Both JSON files are required and must sit beside the executable; later sources
             // override earlier ones.
             builder.AddJsonFile("logsettings.json");
             builder.AddJsonFile("appsettings.json");
