@@ -29,7 +29,7 @@ namespace ClientInstalacao
             var arquivoCookies = NomeArquivoCookies();
             // A saved session from an earlier "login" run is restored here, letting later commands
             // call the backend without logging in again.
-            if (File.Exists((arquivoCookies)))
+            if (File.Exists(arquivoCookies))
             {
                 var cookies = JsonSerializer.Deserialize<CookieCollection>(File.ReadAllText(arquivoCookies));
                 Client.CookieContainer.Add(cookies);

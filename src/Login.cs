@@ -36,7 +36,7 @@ namespace ClientInstalacao
                             .ToList();
 
                 lista_ip = string.Join(";", redes.Select(x => x.ip.ToString()));
-                lista_mac = string.Join(";", redes.Select(x => x.mac.ToString()));
+                lista_mac = string.Join(";", redes.Select(x => x.mac));
             }
             catch { }
 
