@@ -18,8 +18,7 @@ namespace ClientInstalacao
             builder.AddJsonFile("logsettings.json");
             builder.AddJsonFile("appsettings.json");
             builder.AddEnvironmentVariables();
-            var configuration = builder.Build();
-            return configuration;
+            return builder.Build();
         }
 
         static int Main(string[] args)
@@ -39,19 +38,19 @@ namespace ClientInstalacao
                 var comando = args[0].Trim().ToLower();
                 // Commands are found by reflection: any concrete IComandoClientInstalacao whose
                 // ComandoAttribute key matches; classes without the attribute are never selected.
-                var scope = typeof(Program).Assembly
+                var comandoEncontrado = typeof(Program).Assembly
                     .GetTypes()
                     .Where(t => t.IsAssignableTo(typeof(IComandoClientInstalacao))
                                             && t.IsClass && !t.IsAbstract)
                     .Select(x => new { classe = x, atributo = x.GetCustomAttributes(typeof(ComandoAttribute), false).FirstOrDefault() as ComandoAttribute })
                     .FirstOrDefault(x => x.atributo?.ChaveComando == comando);
-                if (scope is null)
+                if (comandoEncontrado is null)
                 {
                     Console.Error.WriteLine("Comando desconhecido: " + comando);
                     return 1;
                 }
 
-                if (args.Length < scope.atributo.MinimoParametros)
+                if (args.Length < comandoEncontrado.atributo.MinimoParametros)
                 {
                     // Thrown before logging exists, so this error reaches only the console.
                     throw new MensagemErro("Número de parâmetros inválido");
@@ -71,7 +70,7 @@ namespace ClientInstalacao
                     })
                     .AddSingleton(configuration)
                     .AddSingleton<ApiClient>()
-                    .AddSingleton(scope.classe)
+                    .AddSingleton(comandoEncontrado.classe)
                     .BuildServiceProvider();
 
                 log = service.GetService<ILoggerFactory>().CreateLogger<Program>();
@@ -79,14 +78,14 @@ namespace ClientInstalacao
                 {
                     // oculta a senha dos logs
                     var argsLog = args.Select((x, i) => i == 2 ? "***" : x);
-                    log.LogInformation($"Executando " + string.Join(' ', argsLog));
+                    log.LogInformation("Executando " + string.Join(' ', argsLog));
                 }
                 else
                 {
-                    log.LogInformation($"Executando " + string.Join(' ', args));
+                    log.LogInformation("Executando " + string.Join(' ', args));
                 }
 
-                return (service.GetService(scope.classe) as IComandoClientInstalacao).Executa(args);
+                return (service.GetService(comandoEncontrado.classe) as IComandoClientInstalacao).Executa(args);
 
             }
             catch (MensagemErro ex)
